@@ -445,9 +445,9 @@ namespace SWV_Converter
                                     subSystem.Name = block.Name;
                                     subSystem.BlockType = block.BlockType;
                                     // The navigation target uses the block path with slashes
-                                    // turned into underscores but spaces kept. FilterSubSystems,
-                                    // by contrast, also drops spaces.
-                                    subSystem.FullBlockPath = "./svg/" + block.FullBlockPath.Replace("/", "_") + ".svg";
+                                    // turned into underscores and spaces dropped, as the diagrams
+                                    // are named and as FilterSubSystems does.
+                                    subSystem.FullBlockPath = "./svg/" + block.FullBlockPath.Replace("/", "_").Replace(" ", "") + ".svg";
                                     subSystem.Blocks = new List<Block>();
                                     // Only direct SubSystem children are listed for navigation
                                     // from this block.
@@ -585,7 +585,7 @@ namespace SWV_Converter
                                     Block subSystem = new Block();
                                     subSystem.Name = block.Name;
                                     subSystem.BlockType = block.BlockType;
-                                    subSystem.FullBlockPath = "./svg/" + block.FullBlockPath.Replace("/", "_") + ".svg";
+                                    subSystem.FullBlockPath = "./svg/" + block.FullBlockPath.Replace("/", "_").Replace(" ", "") + ".svg";
                                     subSystem.Blocks = new List<Block>();
                                     foreach (Block subSystemBlock in block.Blocks)
                                     {

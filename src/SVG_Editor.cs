@@ -53,9 +53,7 @@ namespace SWV_Converter
 
             int nRef = -1;
 
-            // The last child of the first element is never compared, so a match there leaves nRef
-            // at -1 and the method throws.
-            for (int i = 0; i < xmlsvg_node.FirstChild.ChildNodes.Count - 1; i++)
+            for (int i = 0; i < xmlsvg_node.FirstChild.ChildNodes.Count; i++)
             {
                 // Locates the top-level sibling holding the label by comparing its inner markup
                 // with the label's parent; two identical groups resolve to the first one.
@@ -130,7 +128,7 @@ namespace SWV_Converter
 
             int nRef = -1;
 
-            for (int i = 0; i < xmlsvg_node.FirstChild.ChildNodes.Count - 1; i++)
+            for (int i = 0; i < xmlsvg_node.FirstChild.ChildNodes.Count; i++)
             {
                 if (xmlsvg_node.FirstChild.ChildNodes[i].InnerXml.Equals(xmlsvg_gnode.ParentNode.InnerXml))
                 {
@@ -205,7 +203,7 @@ namespace SWV_Converter
 
             int nRef = -1;
 
-            for (int i = 0; i < xmlsvg_node.FirstChild.ChildNodes.Count - 1; i++)
+            for (int i = 0; i < xmlsvg_node.FirstChild.ChildNodes.Count; i++)
             {
                 if (xmlsvg_node.FirstChild.ChildNodes[i].InnerXml.Equals(xmlsvg_gnode.ParentNode.InnerXml))
                 {
