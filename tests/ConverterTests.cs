@@ -1,0 +1,143 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace SWV_Converter.Tests
+{
+    /// <summary>
+    /// Each test starts SWV_Converter.exe as MATLAB does, in a fresh copy of the stubs/ example, and
+    /// reads what it wrote.
+    /// </summary>
+    public class ConverterTests
+    {
+        static readonly string Here = AppDomain.CurrentDomain.BaseDirectory;
+
+        static string CopyExample()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "swv-" + Guid.NewGuid().ToString("N"));
+            string source = Path.Combine(Here, "example");
+            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(dir, file.Substring(source.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            return dir;
+        }
+
+        static int Run(string dir, string mode = "")
+        {
+            string exe = Path.Combine(Here, "SWV_Converter.exe");
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            var start = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + mode)
+            {
+                WorkingDirectory = dir,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (Process process = Process.Start(start))
+            {
+                process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return process.ExitCode;
+            }
+        }
+
+        static string Read(string dir, string path) => File.ReadAllText(Path.Combine(dir, path));
+
+        [Fact]
+        public void CreateJsonFiles_WritesTheParameterSignalModelAndScopeFiles()
+        {
+            string dir = CopyExample();
+            Assert.Equal(0, Run(dir, "-createJsonFiles"));
+
+            string parameters = Read(dir, "website/param/Plant_Parameter.json");
+            Assert.StartsWith("<!-- AWP_In_Variable Name='\"PlantWebVisuInterface\".Params.Inner_Gain_Gain' -->\n" +
+                              "<!-- AWP_In_Variable Name='\"PlantWebVisuInterface\".Params.Gain_Gain' -->\n", parameters);
+            Assert.Contains("{\"name\":\"Gain_Gain\",\"value\":\":=\"PlantWebVisuInterface\".Params.Gain_Gain:\"," +
+                            "\"plcPath\":\"\\\"PlantWebVisuInterface\\\".Params.Gain_Gain\",\"BlockID\":\"Plant/Gain\"}", parameters);
+            Assert.DoesNotContain("Gain_Mode", parameters);
+            Assert.EndsWith("]}", parameters);
+
+            Assert.Contains("\"value\":\":=\"PlantWebVisuInterface\".Params.Kp:\"", Read(dir, "website/param/Plant_WorkspaceParameter.json"));
+            Assert.Contains("\"References\":[\"Plant/Loop Ctrl/P Gain\"]", Read(dir, "website/param/Plant_WorkspaceParameter.json"));
+            Assert.StartsWith("<!-- AWP_In_Variable Name='\"PlantWebVisuInterface\".Params.Ti' -->", Read(dir, "website/param/Plant_ModelWorkspaceParameter.json"));
+
+            string signals = Read(dir, "website/param/TestPointedSignals.json");
+            Assert.Contains("\"Time\":\":=\"PlantWebVisuInterface\".RunTime:\"", signals);
+            Assert.Contains("\":=\"PlantWebVisuInterface\".InternalModelSignals.setpoint:\",\n" +
+                            "\":=\"PlantWebVisuInterface\".InternalModelSignals.output:\"\n", signals);
+            Assert.Contains("\"Name\":\"output\",\"id\":\"tps_output\"}\n]", Read(dir, "website/param/Model_TestPointedSignals.json"));
+
+            Assert.Equal("{\"Name\":\"Plant\",\"FullBlockPath\":\"./svg/Plant.svg\",\"Blocks\":[{\"Name\":\"Loop Ctrl\"," +
+                         "\"FullBlockPath\":\"./svg/Plant_LoopCtrl.svg\",\"BlockType\":\"SubSystem\",\"Blocks\":[{\"Name\":\"Inner\"," +
+                         "\"FullBlockPath\":\"./svg/Plant_LoopCtrl_Inner.svg\",\"BlockType\":\"SubSystem\",\"Blocks\":[]}]}]}",
+                         Read(dir, "website/param/Model.json"));
+            Assert.Equal("{\"ModelName\":\"Plant\",\"Title\":\"\",\"MainModelSvg\":\"./svg/Plant.svg\",\"version\":\"1.0\"," +
+                         "\"Parameter\":true,\"WorkspaceParameter\":true,\"ModelWorkspaceParameter\":true}",
+                         Read(dir, "website/param/config.json"));
+            Assert.Equal("{\"TraceConfig\": {\"Name\":\"Scope\",\"FullBlockpath\":\"Plant/Scope\",\"Inputs\":[\"setpoint\",\"output\"]}}",
+                         Read(dir, "website/param/Plant_Scope.json"));
+        }
+
+        [Fact]
+        public void CreateJsonFiles_WithoutTheWorkspaceFiles_WritesDummiesAndClearsTheirFlags()
+        {
+            string dir = CopyExample();
+            File.Delete(Path.Combine(dir, "WSP.xml"));
+            File.Delete(Path.Combine(dir, "MWSP.xml"));
+            Assert.Equal(0, Run(dir, "-createJsonFiles"));
+
+            Assert.Equal("dummy", Read(dir, "website/param/Plant_WorkspaceParameter.json"));
+            Assert.Equal("dummy", Read(dir, "website/param/Plant_ModelWorkspaceParameter.json"));
+            Assert.Contains("\"Parameter\":true,\"WorkspaceParameter\":false,\"ModelWorkspaceParameter\":false", Read(dir, "website/param/config.json"));
+        }
+
+        [Fact]
+        public void CreateJsonFiles_WithoutModelXml_ReturnsTheMissingFilesCode()
+        {
+            string dir = CopyExample();
+            File.Delete(Path.Combine(dir, "MODEL.xml"));
+
+            // Unix keeps only the low byte of an exit code: 11001 arrives there as 249.
+            Assert.Equal(11001 & 0xFF, Run(dir, "-createJsonFiles") & 0xFF);
+            Assert.False(Directory.Exists(Path.Combine(dir, "website")));
+        }
+
+        [Fact]
+        public void ModifiedSvgGraphics_AddsClickHandlersAndSignalIds()
+        {
+            string dir = CopyExample();
+            Assert.Equal(0, Run(dir, "-modifiedSvgGraphics"));
+
+            string model = Read(dir, "website/svg/Plant.svg");
+            Assert.DoesNotContain("<defs>", model);
+            Assert.Contains("<g fill=\"#ffffff\" stroke=\"#000000\" onmousedown=\"parent.WrapperSvgAngular('Plant/Gain');\" style=\"cursor: pointer;\"><path d=\"M90 75", model);
+            Assert.Contains("<rect x=\"180\" y=\"70\"", model.Substring(model.IndexOf("parent.WrapperOpenSvg({'Name':'Loop Ctrl','FullBlockPath':'./svg/Plant_LoopCtrl.svg'")));
+            Assert.Contains("onmousedown=\"parent.WrapperOpenTrace('Plant_Scope');\"", model);
+            Assert.Contains("<text x=\"52\" y=\"84\" textLength=\"\" id=\"tps_setpoint\">setpoint</text>", model);
+            Assert.Contains("id=\"tps_output\"", model);
+
+            // Inner's label is the last group of its parent's diagram.
+            Assert.Contains("onmousedown=\"parent.WrapperOpenSvg({'Name':'Inner','FullBlockPath':'./svg/Plant_LoopCtrl_Inner.svg'",
+                            Read(dir, "website/svg/Plant_LoopCtrl.svg"));
+            Assert.Contains("parent.WrapperSvgAngular('Plant/Loop Ctrl/Inner/Inner Gain');", Read(dir, "website/svg/Plant_LoopCtrl_Inner.svg"));
+        }
+
+        [Fact]
+        public void CreateInterfaceDB_WritesTheDataBlockSource()
+        {
+            string dir = CopyExample();
+            Assert.Equal(0, Run(dir, "-createInterfaceDB"));
+
+            string nl = Environment.NewLine;
+            Assert.Equal("DATA_BLOCK \"PlantWebVisuInterface\"" + nl + "{ S7_Optimized_Access := 'TRUE' }" + nl + "VERSION : 2.0" + nl +
+                         "NON_RETAIN" + nl + "   VAR" + nl + "      Params : \"PlantParams\";" + nl +
+                         "      InternalModelSignals : \"PlantInternalModelSignals\";" + nl + "      RunTime : LReal;" + nl +
+                         "      WriteParameters : Bool;" + nl + "   END_VAR" + nl + "BEGIN" + nl + "END_DATA_BLOCK" + nl,
+                         Read(dir, "PlantWebVisuInterface.db"));
+        }
+    }
+}
