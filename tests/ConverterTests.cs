@@ -47,6 +47,36 @@ namespace SWV_Converter.Tests
 
         static string Read(string dir, string path) => File.ReadAllText(Path.Combine(dir, path));
 
+        static readonly string[] Scripts = { "get_internalSignals", "get_Inports", "get_ModelReflection", "get_Outports",
+                                             "get_Scopes", "SvgCreator", "get_SpaceParameters", "parseXML" };
+
+        [Fact]
+        public void NoArgument_WritesTheEntryScript()
+        {
+            string dir = CopyExample();
+            Assert.Equal(0, Run(dir));
+
+            Assert.Equal(File.ReadAllText(Path.Combine(Here, "CreateWebVisu.m")), Read(dir, "CreateWebVisu.m"));
+        }
+
+        [Fact]
+        public void CreateScripts_WritesTheEightScripts_AndDeleteScriptsRemovesThem()
+        {
+            string dir = CopyExample();
+            Assert.Equal(0, Run(dir, "-createScripts"));
+            foreach (string script in Scripts)
+            {
+                Assert.StartsWith("function " + (script == "parseXML" ? "tree = " : "") + script + "(", Read(dir, script + ".m"));
+            }
+
+            Assert.Equal(0, Run(dir, "-deleteScripts"));
+            foreach (string script in Scripts)
+            {
+                Assert.False(File.Exists(Path.Combine(dir, script + ".m")), script);
+            }
+            Assert.True(File.Exists(Path.Combine(dir, "MODEL.xml")));
+        }
+
         [Fact]
         public void CreateJsonFiles_WritesTheParameterSignalModelAndScopeFiles()
         {
