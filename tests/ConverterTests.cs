@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace SWV_Converter.Tests
@@ -154,6 +156,74 @@ namespace SWV_Converter.Tests
             Assert.Contains("onmousedown=\"parent.WrapperOpenSvg({'Name':'Inner','FullBlockPath':'./svg/Plant_LoopCtrl_Inner.svg'",
                             Read(dir, "website/svg/Plant_LoopCtrl.svg"));
             Assert.Contains("parent.WrapperSvgAngular('Plant/Loop Ctrl/Inner/Inner Gain');", Read(dir, "website/svg/Plant_LoopCtrl_Inner.svg"));
+        }
+
+        static readonly string[] WebFiles =
+        {
+            "css/SWV_ParameterSetting.css", "css/S7_DiagAlarm.css", "css/S7_framework.css", "css/SWV_SimulinkScope.css",
+            "js/angular-sanitize.min.js", "js/angular.min.js", "js/ctrl-basic-operations.js", "js/ctrl-model-svg.js",
+            "js/ctrl-parameter-setting.js", "js/jquery-3.2.1.min.js", "js/jquery.flot.min.js", "js/jquery.svg.min.js",
+            "js/module-SWV.js", "js/Wrapper_SVG_Angular.js", "js/ctrl-trace-handler.js", "js/jquery.flot.time.js",
+            "js/jquery.flot.navigate.min.js", "js/jquery.flot.canvas.min.js"
+        };
+
+        [Fact]
+        public void CreateWebsite_WritesThePageAndEveryFileItLoads()
+        {
+            string dir = CopyExample();
+            Assert.Equal(0, Run(dir, "-createWebsite"));
+
+            string home = Read(dir, "website/home.html");
+            foreach (string file in WebFiles)
+            {
+                Assert.NotEqual(0, new FileInfo(Path.Combine(dir, "website", file)).Length);
+                Assert.Contains("=\"" + file + "\"", home);
+            }
+        }
+
+        [Fact]
+        public void WebPage_ServedByThePlc_ShowsTheModelWithLiveValuesAndParameters()
+        {
+            string dir = CopyExample();
+            foreach (string mode in new[] { "-createJsonFiles", "-modifiedSvgGraphics", "-createWebsite" })
+            {
+                Assert.Equal(0, Run(dir, mode));
+            }
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            string setpoint = "\"\\\"PlantWebVisuInterface\\\".InternalModelSignals.setpoint=1.5\"";
+            using (Process server = Process.Start(new ProcessStartInfo("python3",
+                "\"" + Path.Combine(Here, "plc_webserver.py") + "\" \"" + Path.Combine(dir, "website") + "\" " + port + " " + setpoint)
+                { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                try
+                {
+                    server.StandardOutput.ReadLine();
+                    var browser = new ProcessStartInfo("chromium", "--headless --no-sandbox --disable-gpu --no-first-run " +
+                        "--disable-background-networking --user-data-dir=\"" + Path.Combine(dir, "browser") + "\" " +
+                        "--virtual-time-budget=3000 --dump-dom http://127.0.0.1:" + port + "/home.html")
+                    { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+                    string page;
+                    using (Process chromium = Process.Start(browser))
+                    {
+                        chromium.BeginErrorReadLine();
+                        page = chromium.StandardOutput.ReadToEnd();
+                        chromium.WaitForExit();
+                    }
+
+                    Assert.Matches("<h1[^>]*>Plant</h1>", page);
+                    Assert.Matches("<text [^>]*id=\"tps_setpoint\"[^>]*>1.5</text>", page);
+                    Assert.Matches("<a [^>]*>Loop Ctrl</a>", page);
+                    Assert.Matches("<th[^>]*>Kp</th>\\s*<td class=\"swv-value[^>]*>0</td>", page);
+                    Assert.DoesNotContain("s7-alarm ", page);
+                }
+                finally
+                {
+                    server.Kill();
+                }
+            }
         }
 
         [Fact]
