@@ -8,7 +8,7 @@ app.controller('ctrlModelSvg', ['$scope', '$rootScope', '$interval', 'plcFile', 
 
         function show(name, url) {
             $scope.diagram = name;
-            $('#diagram').svg('get').load(url, {});
+            $('#diagram').svg('get').load(url);
         }
         $scope.openModel = function () {
             show($scope.config.ModelName, $scope.config.MainModelSvg);
