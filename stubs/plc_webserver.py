@@ -51,16 +51,14 @@ class PlcHandler(http.server.SimpleHTTPRequestHandler):
 
     def do_POST(self):
         path = self.translate_path(self.path)
-        if not os.path.isfile(path):
-            self.send_error(404)
-            return
-        with open(path, encoding='utf-8', errors='replace') as file:
-            declared = set(DECLARATION.findall(file.read()))
-        body = self.rfile.read(int(self.headers.get('Content-Length', 0))).decode('utf-8')
-        for name, new_value in urllib.parse.parse_qsl(body, keep_blank_values=True):
-            if name in declared:
-                with lock:
-                    variables[name] = new_value
+        if os.path.isfile(path):
+            with open(path, encoding='utf-8', errors='replace') as file:
+                declared = set(DECLARATION.findall(file.read()))
+            body = self.rfile.read(int(self.headers.get('Content-Length', 0))).decode('utf-8')
+            for name, new_value in urllib.parse.parse_qsl(body, keep_blank_values=True):
+                if name in declared:
+                    with lock:
+                        variables[name] = new_value
         self.do_GET()
 
 

@@ -17,9 +17,9 @@ app.controller('ctrlModelSvg', ['$scope', '$rootScope', '$interval', 'plcFile', 
             show(subsystem.Name, subsystem.FullBlockPath);
         };
 
+        // config is set on the page's scope (ctrlBasicOperations) from the same promise.
         swvConfig.then(function (config) {
             if (config) {
-                $scope.config = config;
                 $scope.openModel();
             }
         });
