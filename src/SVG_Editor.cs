@@ -274,8 +274,9 @@ namespace SWV_Converter
             idAtt.Value = "tps_" + internalSignal;
             xmlsvg_gnode.Attributes.SetNamedItem(idAtt);
             // Clearing the fixed text length lets the viewer lay out the label at its natural
-            // width; the label must already carry this attribute, otherwise this line throws.
-            xmlsvg_gnode.Attributes["textLength"].Value = "";
+            // width; a label without one is left as it is.
+            if (xmlsvg_gnode.Attributes["textLength"] != null)
+                xmlsvg_gnode.Attributes["textLength"].Value = "";
 
             return xmlxsl.InnerXml;
         }

@@ -150,7 +150,8 @@ namespace SWV_Converter.Tests
             Assert.Contains("<rect x=\"180\" y=\"70\"", model.Substring(model.IndexOf("parent.WrapperOpenSvg({'Name':'Loop Ctrl','FullBlockPath':'./svg/Plant_LoopCtrl.svg'")));
             Assert.Contains("onmousedown=\"parent.WrapperOpenTrace('Plant_Scope');\"", model);
             Assert.Contains("<text x=\"52\" y=\"84\" textLength=\"\" id=\"tps_setpoint\">setpoint</text>", model);
-            Assert.Contains("id=\"tps_output\"", model);
+            // The output label has no textLength.
+            Assert.Contains("<text x=\"264\" y=\"84\" id=\"tps_output\">output</text>", model);
 
             // Inner's label is the last group of its parent's diagram.
             Assert.Contains("onmousedown=\"parent.WrapperOpenSvg({'Name':'Inner','FullBlockPath':'./svg/Plant_LoopCtrl_Inner.svg'",
