@@ -147,7 +147,7 @@ namespace SWV_Converter
                             // header. The lazy quantifiers stop at the nearest END_STRUCT.
                             MatchCollection parameterDefinitionMatches = Regex.Matches(File.ReadAllText(fileToParse), "TYPE \"" + serializedModel.Name + "Params\"[\\S\\s]*?(STRUCT[\\S\\s]*?END_STRUCT)");
                             var export = new List<Parameter>();
-                            if (parameterDefinitionMatches[0].Groups.Count > 0)
+                            if (parameterDefinitionMatches.Count > 0)
                             {
                                 // Each entry must look like "name" : TYPE; followed by a bracketed
                                 // block reference on the same line. Group 3, the text in the
@@ -217,9 +217,8 @@ namespace SWV_Converter
                     {
                         Config cfg = new Config();
                         cfg.ModelName =serializedModel.Name;
-                        // This flag is always true, even when no _Parameter.json was written
-                        // above.
-                        cfg.Parameter = true;
+                        // This flag tells whether a _Parameter.json was written above.
+                        cfg.Parameter = File.Exists(Directory.GetCurrentDirectory() + "\\website\\param\\" + serializedModel.Name + "_Parameter.json");
                         // These flags reflect whether the XML files were read, not whether they
                         // contained any entries.
                         if (WorkspaceParameters!=null)

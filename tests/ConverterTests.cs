@@ -115,13 +115,15 @@ namespace SWV_Converter.Tests
         }
 
         [Fact]
-        public void CreateJsonFiles_WithoutTheWorkspaceFiles_WritesDummiesAndClearsTheirFlags()
+        public void CreateJsonFiles_WithoutTheWorkspaceFilesOrTheParamsType_WritesDummiesAndAnEmptyList()
         {
             string dir = CopyExample();
             File.Delete(Path.Combine(dir, "WSP.xml"));
             File.Delete(Path.Combine(dir, "MWSP.xml"));
+            File.WriteAllText(Path.Combine(dir, "Plant_Target_1500S_V2_0_grt_Output/Plant_ODK/STEP7/Plant_ODK.scl"), "FUNCTION_BLOCK \"Plant\"\nEND_FUNCTION_BLOCK\n");
             Assert.Equal(0, Run(dir, "-createJsonFiles"));
 
+            Assert.Equal("\n{\n\"Parameters\":[]}", Read(dir, "website/param/Plant_Parameter.json"));
             Assert.Equal("dummy", Read(dir, "website/param/Plant_WorkspaceParameter.json"));
             Assert.Equal("dummy", Read(dir, "website/param/Plant_ModelWorkspaceParameter.json"));
             Assert.Contains("\"Parameter\":true,\"WorkspaceParameter\":false,\"ModelWorkspaceParameter\":false", Read(dir, "website/param/config.json"));
