@@ -420,8 +420,8 @@ namespace SWV_Converter
                 if (modelStruct != null)
                 {
                     Directory.CreateDirectory(Directory.GetCurrentDirectory() + "\\website\\svg");
-                    // Every file in .\svg is processed and written to website\svg under the same
-                    // file name.
+                    // Every diagram of the model in .\svg is processed and written to website\svg
+                    // under the same file name.
                     var files = Directory.GetFiles(Directory.GetCurrentDirectory() + "\\svg");
                     foreach (string file in files)
                     {
@@ -455,7 +455,10 @@ namespace SWV_Converter
                                         
                                         if (subSystemBlock.BlockType == "SubSystem")
                                         {
-                                            subSystem.Blocks.Add(subSystemBlock);
+                                            // A copy: the filter below drops empty subsystems
+                                            // inside it too, and later diagrams are found in
+                                            // the model's own lists.
+                                            subSystem.Blocks.Add(new JavaScriptSerializer().Deserialize<Block>(new JavaScriptSerializer().Serialize(subSystemBlock)));
                                         }
                                     }
                                     // Empty subsystems are removed from the navigation list. The
@@ -475,10 +478,10 @@ namespace SWV_Converter
                                     try
                                     {
                                         Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: start to link Scope with trace function");
-                                        if (File.Exists(Directory.GetCurrentDirectory() + "\\TPS.xml") == true)
+                                        if (File.Exists(Directory.GetCurrentDirectory() + "\\SCOPES.xml") == true)
                                         {
                                             XmlSerializer serializerTPS = new XmlSerializer(typeof(List<SWV_Converter.Components.Scope>));
-                                            List<SWV_Converter.Components.Scope> serializedScopes = (List<SWV_Converter.Components.Scope>)(serializerTPS).Deserialize(new StreamReader(Directory.GetCurrentDirectory() + "\\SCOPES.xml"));
+                                            List<SWV_Converter.Components.Scope> serializedScopes = (List<SWV_Converter.Components.Scope>)(serializerTPS).Deserialize(new StringReader(File.ReadAllText(Directory.GetCurrentDirectory() + "\\SCOPES.xml")));
                                             Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: has found and read SCOPES.xml");
                                             foreach (SWV_Converter.Components.Scope scope in serializedScopes)
                                             {
@@ -491,12 +494,12 @@ namespace SWV_Converter
                                         }
                                         else
                                         {
-                                            Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: can  not find TPS.xml");
+                                            Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: can  not find SCOPES.xml");
                                         }
                                     }
-                                    catch (Exception)
+                                    catch (Exception ex)
                                     {
-                                        
+                                        Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: Error while linking Scope: " + block.Name + " at SVG File:" + file + ": " + ex.Message);
                                     }
 
                                 }else
@@ -521,10 +524,14 @@ namespace SWV_Converter
                             // prefixes level by level. For example, Ctrl_A_B.svg first matches the
                             // prefix Ctrl_A_, descends into A, then matches Ctrl_A_B.svg exactly.
                             // Block names lose their spaces here, but the model name does not.
+                            // A pass that matches no block ends the search: the file is no
+                            // diagram of the model and is left out.
                             List<Block> bks = modelStruct.Blocks;
                             Block subsys = null;
-                            while (BlockFullPath+ ".svg" != fi.Name)
+                            string searchedPath = null;
+                            while (BlockFullPath+ ".svg" != fi.Name && BlockFullPath != searchedPath)
                             {
+                                searchedPath = BlockFullPath;
                                 for(int i = 0; i < bks.Count; i++)
                                 {
                                     Block block = bks[i];
@@ -546,6 +553,11 @@ namespace SWV_Converter
                                     }
                                 }
                             }
+                            if (subsys == null)
+                            {
+                                Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: no subsystem of the model fits SVG File:" + file + ", it is left out");
+                                continue;
+                            }
                             foreach (Block block in subsys.Blocks)
                             {
                                 if (block.BlockType == "Scope")
@@ -553,10 +565,10 @@ namespace SWV_Converter
                                     try
                                     {
                                         Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: start to link Scope with trace function");
-                                        if (File.Exists(Directory.GetCurrentDirectory() + "\\TPS.xml") == true)
+                                        if (File.Exists(Directory.GetCurrentDirectory() + "\\SCOPES.xml") == true)
                                         {
                                             XmlSerializer serializerTPS = new XmlSerializer(typeof(List<SWV_Converter.Components.Scope>));
-                                            List<SWV_Converter.Components.Scope> serializedScopes = (List<SWV_Converter.Components.Scope>)(serializerTPS).Deserialize(new StreamReader(Directory.GetCurrentDirectory() + "\\SCOPES.xml"));
+                                            List<SWV_Converter.Components.Scope> serializedScopes = (List<SWV_Converter.Components.Scope>)(serializerTPS).Deserialize(new StringReader(File.ReadAllText(Directory.GetCurrentDirectory() + "\\SCOPES.xml")));
                                             Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: has found and read SCOPES.xml");
                                             foreach (SWV_Converter.Components.Scope scope in serializedScopes)
                                             {
@@ -569,12 +581,12 @@ namespace SWV_Converter
                                         }
                                         else
                                         {
-                                            Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: can  not find TPS.xml");
+                                            Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: can  not find SCOPES.xml");
                                         }
                                     }
-                                    catch (Exception)
+                                    catch (Exception ex)
                                     {
-
+                                        Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: Error while linking Scope: " + block.Name + " at SVG File:" + file + ": " + ex.Message);
                                     }
 
                                 }
@@ -623,7 +635,7 @@ namespace SWV_Converter
                         if(File.Exists(Directory.GetCurrentDirectory()+"\\TPS.xml") == true)
                         {
                             XmlSerializer serializerTPS = new XmlSerializer(typeof(List<TestPointedSignal>));
-                            TestPointedSignals = (List<TestPointedSignal>)(serializerTPS).Deserialize(new StreamReader(Directory.GetCurrentDirectory() + "\\TPS.xml"));
+                            TestPointedSignals = (List<TestPointedSignal>)(serializerTPS).Deserialize(new StringReader(File.ReadAllText(Directory.GetCurrentDirectory() + "\\TPS.xml")));
                             if (TestPointedSignals.Count > 0)
                             {
                                 foreach (TestPointedSignal TPS in TestPointedSignals)

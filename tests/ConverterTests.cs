@@ -41,7 +41,11 @@ namespace SWV_Converter.Tests
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             using (Process process = Process.Start(start))
             {
-                process.StandardOutput.ReadToEnd();
+                process.BeginOutputReadLine();
+                if (!process.WaitForExit(60000))
+                {
+                    process.Kill();
+                }
                 process.WaitForExit();
                 return process.ExitCode;
             }
@@ -159,6 +163,22 @@ namespace SWV_Converter.Tests
             Assert.Contains("onmousedown=\"parent.WrapperOpenSvg({'Name':'Inner','FullBlockPath':'./svg/Plant_LoopCtrl_Inner.svg'",
                             Read(dir, "website/svg/Plant_LoopCtrl.svg"));
             Assert.Contains("parent.WrapperSvgAngular('Plant/Loop Ctrl/Inner/Inner Gain');", Read(dir, "website/svg/Plant_LoopCtrl_Inner.svg"));
+            // Filter, an empty subsystem inside Inner, must stay in the model while the navigation of
+            // the model's diagram is built, or its own diagram is not found when it is read later.
+            Assert.True(File.Exists(Path.Combine(dir, "website/svg/Plant_LoopCtrl_Inner_Filter.svg")));
+        }
+
+        [Fact]
+        public void ModifiedSvgGraphics_WithoutTpsAndWithAStrayDiagram_LinksTheScopeAndLeavesTheStrayOut()
+        {
+            string dir = CopyExample();
+            File.Delete(Path.Combine(dir, "TPS.xml"));
+            File.Copy(Path.Combine(dir, "svg/Plant_LoopCtrl.svg"), Path.Combine(dir, "svg/Plant_Loop Ctrl.svg"));
+            Assert.Equal(0, Run(dir, "-modifiedSvgGraphics"));
+
+            Assert.Contains("onmousedown=\"parent.WrapperOpenTrace('Plant_Scope');\"", Read(dir, "website/svg/Plant.svg"));
+            Assert.True(File.Exists(Path.Combine(dir, "website/svg/Plant_LoopCtrl.svg")));
+            Assert.False(File.Exists(Path.Combine(dir, "website/svg/Plant_Loop Ctrl.svg")));
         }
 
         static readonly string[] WebFiles =
