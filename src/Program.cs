@@ -467,7 +467,14 @@ namespace SWV_Converter
                                     FilterEmptySubSsystems(ref subSystem.Blocks);
                                     JavaScriptSerializer jsonSubSystemList = new JavaScriptSerializer();
 
-                                    sfile = SVG_Editor.add_subsystem_navigation(sfile, block.Name, (jsonSubSystemList.Serialize(subSystem)));
+                                    try
+                                    {
+                                        sfile = SVG_Editor.add_subsystem_navigation(sfile, block.Name, (jsonSubSystemList.Serialize(subSystem)));
+                                    }
+                                    catch (Exception)
+                                    {
+                                        Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: Error while editing svg for Block: " + block.Name + " with FullBlockPath: " + block.FullBlockPath + " at SVG File:" + file);
+                                    }
                                 }
                                 else if((block.BlockType == "Inport") || (block.BlockType == "Outport"))
                                 {
@@ -610,7 +617,16 @@ namespace SWV_Converter
                                     
                                     // Subsystems with no blocks at all get no navigation link.
                                     if(block.Blocks.Count != 0) //no navigation for empty subsystem 
-                                        sfile = SVG_Editor.add_subsystem_navigation(sfile, block.Name, (jsonSubSystemList.Serialize(subSystem)));
+                                    {
+                                        try
+                                        {
+                                            sfile = SVG_Editor.add_subsystem_navigation(sfile, block.Name, (jsonSubSystemList.Serialize(subSystem)));
+                                        }
+                                        catch (Exception)
+                                        {
+                                            Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: Error while editing svg for Block: " + block.Name + " with FullBlockPath: " + block.FullBlockPath + " at SVG File:" + file);
+                                        }
+                                    }
                                 }
                                 else if ((block.BlockType == "Inport") || (block.BlockType == "Outport"))
                                 {

@@ -169,11 +169,12 @@ namespace SWV_Converter.Tests
         }
 
         [Fact]
-        public void ModifiedSvgGraphics_WithoutTpsAndWithAStrayDiagram_LinksTheScopeAndLeavesTheStrayOut()
+        public void ModifiedSvgGraphics_WithoutTpsWithAStrayDiagramAndAHiddenSubsystemName_LinksTheRest()
         {
             string dir = CopyExample();
             File.Delete(Path.Combine(dir, "TPS.xml"));
             File.Copy(Path.Combine(dir, "svg/Plant_LoopCtrl.svg"), Path.Combine(dir, "svg/Plant_Loop Ctrl.svg"));
+            File.WriteAllText(Path.Combine(dir, "svg/Plant.svg"), Read(dir, "svg/Plant.svg").Replace(">Empty</text>", "></text>"));
             Assert.Equal(0, Run(dir, "-modifiedSvgGraphics"));
 
             Assert.Contains("onmousedown=\"parent.WrapperOpenTrace('Plant_Scope');\"", Read(dir, "website/svg/Plant.svg"));
