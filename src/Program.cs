@@ -448,6 +448,7 @@ namespace SWV_Converter
                                     // are named and as FilterSubSystems does.
                                     subSystem.FullBlockPath = "./svg/" + block.FullBlockPath.Replace("/", "_").Replace(" ", "") + ".svg";
                                     subSystem.Blocks = new List<Block>();
+                                    JavaScriptSerializer jsonSubSystemList = new JavaScriptSerializer();
                                     // Only direct SubSystem children are listed for navigation
                                     // from this block.
                                     foreach (Block subSystemBlock in block.Blocks)
@@ -458,14 +459,13 @@ namespace SWV_Converter
                                             // A copy: the filter below drops empty subsystems
                                             // inside it too, and later diagrams are found in
                                             // the model's own lists.
-                                            subSystem.Blocks.Add(new JavaScriptSerializer().Deserialize<Block>(new JavaScriptSerializer().Serialize(subSystemBlock)));
+                                            subSystem.Blocks.Add(jsonSubSystemList.Deserialize<Block>(jsonSubSystemList.Serialize(subSystemBlock)));
                                         }
                                     }
                                     // Empty subsystems are removed from the navigation list. The
                                     // root-level block itself is still given navigation even when
                                     // it has no children.
                                     FilterEmptySubSsystems(ref subSystem.Blocks);
-                                    JavaScriptSerializer jsonSubSystemList = new JavaScriptSerializer();
 
                                     try
                                     {
