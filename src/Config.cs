@@ -1,5 +1,3 @@
-using System.Diagnostics.Eventing.Reader;
-using System.Runtime.CompilerServices;
 
 namespace SWV_Converter
 {

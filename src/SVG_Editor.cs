@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics.Eventing.Reader;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Xml;
 
@@ -30,54 +28,54 @@ namespace SWV_Converter
         public static string add_param_setting(string SVG, string BlockName, string BlockID)
         {
             //SVG Manipulation
-            XmlDocument xmlxsl;
-            XmlNode xmlsvg_node;
-            XmlNode xmlsvg_gnode;
+            XmlDocument svgDocument;
+            XmlNode svgRoot;
+            XmlNode labelNode;
             Exception eBlock;
 
-            xmlxsl = new XmlDocument();
+            svgDocument = new XmlDocument();
             // Created up front so every failure path in this method throws the same message.
             eBlock = new Exception("Error while search SVG Node for ParameterSetting: " + BlockName);
 
-            xmlxsl.LoadXml(SVG);
-            xmlsvg_node = xmlxsl.DocumentElement;
+            svgDocument.LoadXml(SVG);
+            svgRoot = svgDocument.DocumentElement;
 
             // The name is placed inside quotes in the XPath, so a block name containing an
             // apostrophe breaks the query.
-            xmlsvg_gnode = xmlsvg_node.SelectSingleNode($@"//*[text()='{BlockName}']");
+            labelNode = svgRoot.SelectSingleNode($@"//*[text()='{BlockName}']");
 
-            if (xmlsvg_gnode == null)
+            if (labelNode == null)
             {
                 throw eBlock;
             }
 
-            int nRef = -1;
+            int groupIndex = -1;
 
-            for (int i = 0; i < xmlsvg_node.FirstChild.ChildNodes.Count; i++)
+            for (int i = 0; i < svgRoot.FirstChild.ChildNodes.Count; i++)
             {
                 // Locates the top-level sibling holding the label by comparing its inner markup
                 // with the label's parent; two identical groups resolve to the first one.
-                if (xmlsvg_node.FirstChild.ChildNodes[i].InnerXml.Equals(xmlsvg_gnode.ParentNode.InnerXml))
+                if (svgRoot.FirstChild.ChildNodes[i].InnerXml.Equals(labelNode.ParentNode.InnerXml))
                 {
-                    nRef = i;
+                    groupIndex = i;
                     break;
                 }
             }
 
-            if (nRef != -1)
+            if (groupIndex != -1)
             {
-                bool cond = false;
+                bool filled = false;
                 // Walks backwards from the label group to the nearest earlier sibling with a real
                 // fill, taken as the block body; reaching index zero unfilled throws.
                 do
                 {
-                    XmlAttribute c = (XmlAttribute)xmlsvg_node.FirstChild.ChildNodes[nRef].Attributes.GetNamedItem("fill");
-                    cond = c != null && !c.Value.Equals("none");
-                    if (cond)
+                    XmlAttribute fill = (XmlAttribute)svgRoot.FirstChild.ChildNodes[groupIndex].Attributes.GetNamedItem("fill");
+                    filled = fill != null && !fill.Value.Equals("none");
+                    if (filled)
                     {
-                        XmlNode SVGNode = xmlsvg_node.FirstChild.ChildNodes[nRef];
-                        XmlAttribute styleAtt = xmlxsl.CreateAttribute("style");
-                        XmlAttribute scriptAtt = xmlxsl.CreateAttribute("onmousedown");
+                        XmlNode SVGNode = svgRoot.FirstChild.ChildNodes[groupIndex];
+                        XmlAttribute styleAtt = svgDocument.CreateAttribute("style");
+                        XmlAttribute scriptAtt = svgDocument.CreateAttribute("onmousedown");
 
                         styleAtt.Value = "cursor: pointer;";
                         // BlockID is inserted between single quotes in the script, so the script
@@ -88,67 +86,67 @@ namespace SWV_Converter
                     }
                     else
                     {
-                        nRef--;
-                        if (nRef == -1)
+                        groupIndex--;
+                        if (groupIndex == -1)
                         {
                             throw eBlock;
                         }
                     }
 
-                } while (!cond);
+                } while (!filled);
             }
             else
             {
                 throw eBlock;
             }
 
-            return xmlxsl.InnerXml;
+            return svgDocument.InnerXml;
         }
 
         public static string add_subsystem_navigation(string SVG, string BlockName, string ModelObject)
         {
             //SVG Manipulation
-            XmlDocument xmlxsl;
-            XmlNode xmlsvg_node;
-            XmlNode xmlsvg_gnode;
+            XmlDocument svgDocument;
+            XmlNode svgRoot;
+            XmlNode labelNode;
             Exception eBlock;
 
-            xmlxsl = new XmlDocument();
+            svgDocument = new XmlDocument();
             eBlock = new Exception("Error while search SVG Node for ParameterSetting: " + BlockName);
 
-            xmlxsl.LoadXml(SVG);
-            xmlsvg_node = xmlxsl.DocumentElement;
+            svgDocument.LoadXml(SVG);
+            svgRoot = svgDocument.DocumentElement;
 
-            xmlsvg_gnode = xmlsvg_node.SelectSingleNode($@"//*[text()='{BlockName}']");
+            labelNode = svgRoot.SelectSingleNode($@"//*[text()='{BlockName}']");
 
-            if (xmlsvg_gnode == null)
+            if (labelNode == null)
             {
                 throw eBlock;
             }
 
-            int nRef = -1;
+            int groupIndex = -1;
 
-            for (int i = 0; i < xmlsvg_node.FirstChild.ChildNodes.Count; i++)
+            for (int i = 0; i < svgRoot.FirstChild.ChildNodes.Count; i++)
             {
-                if (xmlsvg_node.FirstChild.ChildNodes[i].InnerXml.Equals(xmlsvg_gnode.ParentNode.InnerXml))
+                if (svgRoot.FirstChild.ChildNodes[i].InnerXml.Equals(labelNode.ParentNode.InnerXml))
                 {
-                    nRef = i;
+                    groupIndex = i;
                     break;
                 }
             }
 
-            if (nRef != -1)
+            if (groupIndex != -1)
             {
-                bool cond = false;
+                bool filled = false;
                 do
                 {
-                    XmlAttribute c = (XmlAttribute)xmlsvg_node.FirstChild.ChildNodes[nRef].Attributes.GetNamedItem("fill");
-                    cond = c != null && !c.Value.Equals("none");
-                    if (cond)
+                    XmlAttribute fill = (XmlAttribute)svgRoot.FirstChild.ChildNodes[groupIndex].Attributes.GetNamedItem("fill");
+                    filled = fill != null && !fill.Value.Equals("none");
+                    if (filled)
                     {
-                        XmlNode SVGNode = xmlsvg_node.FirstChild.ChildNodes[nRef];
-                        XmlAttribute styleAtt = xmlxsl.CreateAttribute("style");
-                        XmlAttribute scriptAtt = xmlxsl.CreateAttribute("onmousedown");
+                        XmlNode SVGNode = svgRoot.FirstChild.ChildNodes[groupIndex];
+                        XmlAttribute styleAtt = svgDocument.CreateAttribute("style");
+                        XmlAttribute scriptAtt = svgDocument.CreateAttribute("onmousedown");
 
                         styleAtt.Value = "cursor: pointer;";
                         // ModelObject is inserted without added quotes, so callers must pass it
@@ -159,14 +157,14 @@ namespace SWV_Converter
                     }
                     else
                     {
-                        nRef--;
-                        if (nRef == -1)
+                        groupIndex--;
+                        if (groupIndex == -1)
                         {
                             throw eBlock;
                         }
                     }
 
-                } while (!cond);
+                } while (!filled);
             }
             else
             {
@@ -175,55 +173,55 @@ namespace SWV_Converter
 
             // Attribute serialisation writes the handler's double quotes as entities; turning them
             // back into apostrophes keeps the navigation script readable to the viewer.
-            return xmlxsl.InnerXml.Replace("&quot;", "'");
+            return svgDocument.InnerXml.Replace("&quot;", "'");
         }
 
         public static string add_scope_setting(string SVG, string ScopeName, string ScopeRef)
         {
             //SVG Manipulation
-            XmlDocument xmlxsl;
-            XmlNode xmlsvg_node;
-            XmlNode xmlsvg_gnode;
+            XmlDocument svgDocument;
+            XmlNode svgRoot;
+            XmlNode labelNode;
             Exception eBlock;
 
-            xmlxsl = new XmlDocument();
+            svgDocument = new XmlDocument();
             eBlock = new Exception("Error while search SVG Node for ScopeSetting: " + ScopeName);
 
-            xmlxsl.LoadXml(SVG);
-            xmlsvg_node = xmlxsl.DocumentElement;
+            svgDocument.LoadXml(SVG);
+            svgRoot = svgDocument.DocumentElement;
 
             // Only the first element whose direct text equals the scope name is used; later
             // duplicates are ignored.
-            xmlsvg_gnode = xmlsvg_node.SelectSingleNode($@"//*[text()='{ScopeName}']");
+            labelNode = svgRoot.SelectSingleNode($@"//*[text()='{ScopeName}']");
 
-            if (xmlsvg_gnode == null)
+            if (labelNode == null)
             {
                 throw eBlock;
             }
 
-            int nRef = -1;
+            int groupIndex = -1;
 
-            for (int i = 0; i < xmlsvg_node.FirstChild.ChildNodes.Count; i++)
+            for (int i = 0; i < svgRoot.FirstChild.ChildNodes.Count; i++)
             {
-                if (xmlsvg_node.FirstChild.ChildNodes[i].InnerXml.Equals(xmlsvg_gnode.ParentNode.InnerXml))
+                if (svgRoot.FirstChild.ChildNodes[i].InnerXml.Equals(labelNode.ParentNode.InnerXml))
                 {
-                    nRef = i;
+                    groupIndex = i;
                     break;
                 }
             }
 
-            if (nRef != -1)
+            if (groupIndex != -1)
             {
-                bool cond = false;
+                bool filled = false;
                 do
                 {
-                    XmlAttribute c = (XmlAttribute)xmlsvg_node.FirstChild.ChildNodes[nRef].Attributes.GetNamedItem("fill");
-                    cond = c != null && !c.Value.Equals("none");
-                    if (cond)
+                    XmlAttribute fill = (XmlAttribute)svgRoot.FirstChild.ChildNodes[groupIndex].Attributes.GetNamedItem("fill");
+                    filled = fill != null && !fill.Value.Equals("none");
+                    if (filled)
                     {
-                        XmlNode SVGNode = xmlsvg_node.FirstChild.ChildNodes[nRef];
-                        XmlAttribute styleAtt = xmlxsl.CreateAttribute("style");
-                        XmlAttribute scriptAtt = xmlxsl.CreateAttribute("onmousedown");
+                        XmlNode SVGNode = svgRoot.FirstChild.ChildNodes[groupIndex];
+                        XmlAttribute styleAtt = svgDocument.CreateAttribute("style");
+                        XmlAttribute scriptAtt = svgDocument.CreateAttribute("onmousedown");
 
                         styleAtt.Value = "cursor: pointer;";
                         // Unlike navigation, the trace reference is wrapped in single quotes here.
@@ -233,52 +231,52 @@ namespace SWV_Converter
                     }
                     else
                     {
-                        nRef--;
-                        if (nRef == -1)
+                        groupIndex--;
+                        if (groupIndex == -1)
                         {
                             throw eBlock;
                         }
                     }
 
-                } while (!cond);
+                } while (!filled);
             }
             else
             {
                 throw eBlock;
             }
-            return xmlxsl.InnerXml;
+            return svgDocument.InnerXml;
         }
 
         public static string set_internalSignal_ID(string SVG, string internalSignal)
         {
             //SVG Manipulation
-            XmlDocument xmlxsl;
+            XmlDocument svgDocument;
             Exception eBlock;
 
-            xmlxsl = new XmlDocument();
+            svgDocument = new XmlDocument();
             eBlock = new Exception("Error while search SVG Node for internalSignal: " + internalSignal);
 
-            xmlxsl.LoadXml(SVG);
+            svgDocument.LoadXml(SVG);
             // Indexing an empty node list gives null rather than throwing, which the check below
             // relies on.
-            XmlNode xmlsvg_gnode = xmlxsl.DocumentElement.SelectNodes($@"//*[text()='{internalSignal}']")[0];
+            XmlNode labelNode = svgDocument.DocumentElement.SelectNodes($@"//*[text()='{internalSignal}']")[0];
 
-            if (xmlsvg_gnode == null)
+            if (labelNode == null)
             {
                 throw eBlock;
             }
 
-            XmlAttribute idAtt = xmlxsl.CreateAttribute("id");
+            XmlAttribute idAtt = svgDocument.CreateAttribute("id");
 
             // The prefix keeps the id from colliding with ids generated elsewhere in the graphic.
             idAtt.Value = "tps_" + internalSignal;
-            xmlsvg_gnode.Attributes.SetNamedItem(idAtt);
+            labelNode.Attributes.SetNamedItem(idAtt);
             // Clearing the fixed text length lets the viewer lay out the label at its natural
             // width; a label without one is left as it is.
-            if (xmlsvg_gnode.Attributes["textLength"] != null)
-                xmlsvg_gnode.Attributes["textLength"].Value = "";
+            if (labelNode.Attributes["textLength"] != null)
+                labelNode.Attributes["textLength"].Value = "";
 
-            return xmlxsl.InnerXml;
+            return svgDocument.InnerXml;
         }
     }
 }
