@@ -120,8 +120,8 @@ namespace SWV_Converter
                         {
                             if (ModelWorkspaceParameters != null)
                             {
-                                JavaScriptSerializer jsonWSP = new JavaScriptSerializer();
-                                string jsonparameter = jsonWSP.Serialize(ModelWorkspaceParameters);
+                                JavaScriptSerializer jsonMWSP = new JavaScriptSerializer();
+                                string jsonparameter = jsonMWSP.Serialize(ModelWorkspaceParameters);
                                 jsonparameter = "\n{\n\"Parameters\":" + jsonparameter;
                                 foreach (ModelWorkspaceParameter parameter in ModelWorkspaceParameters)
                                 {
@@ -202,7 +202,7 @@ namespace SWV_Converter
                         // their original children. FilterSubSystems then strips the non-subsystem
                         // children. A subsystem that held only, say, a Gain block therefore
                         // survives this call and ends up in Model.json with an empty Blocks list.
-                        FilterEmptySubSsystems(ref json.Blocks);
+                        FilterEmptySubSystems(ref json.Blocks);
                         FilterSubSystems(ref json.Blocks);
                         // The top-level SVG path is set here because FilterSubSystems only
                         // rewrites the paths of child blocks.
@@ -334,8 +334,8 @@ namespace SWV_Converter
                         Console.WriteLine("[SWV_Converter - createJsonFiles]: start to create simulink scope configurations");
                         if (File.Exists(Directory.GetCurrentDirectory() + "\\SCOPES.xml") == true)
                         {
-                            XmlSerializer serializerTPS = new XmlSerializer(typeof(List<SWV_Converter.Components.Scope>));
-                            List<SWV_Converter.Components.Scope> serializedScopes = (List<SWV_Converter.Components.Scope>)(serializerTPS).Deserialize(new StreamReader(Directory.GetCurrentDirectory() + "\\SCOPES.xml"));
+                            XmlSerializer serializerScopes = new XmlSerializer(typeof(List<SWV_Converter.Components.Scope>));
+                            List<SWV_Converter.Components.Scope> serializedScopes = (List<SWV_Converter.Components.Scope>)(serializerScopes).Deserialize(new StreamReader(Directory.GetCurrentDirectory() + "\\SCOPES.xml"));
                             Console.WriteLine("[SWV_Converter - createJsonFiles]: has found and read SCOPES.xml");
                             {
                                 foreach (SWV_Converter.Components.Scope scope in serializedScopes)
@@ -465,7 +465,7 @@ namespace SWV_Converter
                                     // Empty subsystems are removed from the navigation list. The
                                     // root-level block itself is still given navigation even when
                                     // it has no children.
-                                    FilterEmptySubSsystems(ref subSystem.Blocks);
+                                    FilterEmptySubSystems(ref subSystem.Blocks);
 
                                     try
                                     {
@@ -487,8 +487,8 @@ namespace SWV_Converter
                                         Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: start to link Scope with trace function");
                                         if (File.Exists(Directory.GetCurrentDirectory() + "\\SCOPES.xml") == true)
                                         {
-                                            XmlSerializer serializerTPS = new XmlSerializer(typeof(List<SWV_Converter.Components.Scope>));
-                                            List<SWV_Converter.Components.Scope> serializedScopes = (List<SWV_Converter.Components.Scope>)(serializerTPS).Deserialize(new StringReader(File.ReadAllText(Directory.GetCurrentDirectory() + "\\SCOPES.xml")));
+                                            XmlSerializer serializerScopes = new XmlSerializer(typeof(List<SWV_Converter.Components.Scope>));
+                                            List<SWV_Converter.Components.Scope> serializedScopes = (List<SWV_Converter.Components.Scope>)(serializerScopes).Deserialize(new StringReader(File.ReadAllText(Directory.GetCurrentDirectory() + "\\SCOPES.xml")));
                                             Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: has found and read SCOPES.xml");
                                             foreach (SWV_Converter.Components.Scope scope in serializedScopes)
                                             {
@@ -574,8 +574,8 @@ namespace SWV_Converter
                                         Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: start to link Scope with trace function");
                                         if (File.Exists(Directory.GetCurrentDirectory() + "\\SCOPES.xml") == true)
                                         {
-                                            XmlSerializer serializerTPS = new XmlSerializer(typeof(List<SWV_Converter.Components.Scope>));
-                                            List<SWV_Converter.Components.Scope> serializedScopes = (List<SWV_Converter.Components.Scope>)(serializerTPS).Deserialize(new StringReader(File.ReadAllText(Directory.GetCurrentDirectory() + "\\SCOPES.xml")));
+                                            XmlSerializer serializerScopes = new XmlSerializer(typeof(List<SWV_Converter.Components.Scope>));
+                                            List<SWV_Converter.Components.Scope> serializedScopes = (List<SWV_Converter.Components.Scope>)(serializerScopes).Deserialize(new StringReader(File.ReadAllText(Directory.GetCurrentDirectory() + "\\SCOPES.xml")));
                                             Console.WriteLine("[SWV_Converter - modifiedSvgGraphics]: has found and read SCOPES.xml");
                                             foreach (SWV_Converter.Components.Scope scope in serializedScopes)
                                             {
@@ -841,7 +841,7 @@ namespace SWV_Converter
             }
 
         }
-        private static void FilterEmptySubSsystems(ref List<Block> Blocks)
+        private static void FilterEmptySubSystems(ref List<Block> Blocks)
         {
             // Walks backwards for the same reason as in FilterSubSystems. A SubSystem with no
             // children is removed. A non-empty one is recursed into, so nested empty subsystems
@@ -852,7 +852,7 @@ namespace SWV_Converter
                 {
                     if (Blocks[i].Blocks.Count > 0)
                     {
-                        FilterEmptySubSsystems(ref Blocks[i].Blocks);
+                        FilterEmptySubSystems(ref Blocks[i].Blocks);
                     }else
                     {
                         Blocks.Remove(Blocks[i]);
