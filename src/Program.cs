@@ -271,13 +271,11 @@ namespace SWV_Converter
                                         // example
                                         // ":="CtrlWebVisuInterface".InternalModelSignals.sig1:".
                                         // The inner quotes are deliberately unescaped.
-                                        string tmp = "\":=\"" + serializedModel.Name + "WebVisuInterface\".InternalModelSignals." + TPS.SignalName + ":\",\n";
-                                        jsontemp = jsontemp + tmp;
+                                        jsontemp = jsontemp + "\":=\"" + serializedModel.Name + "WebVisuInterface\".InternalModelSignals." + TPS.SignalName + ":\",\n";
                                     }
                                     else
                                     {
-                                        string tmp = "\":=\"" + serializedModel.Name + "WebVisuInterface\".InternalModelSignals." + TPS.SignalName + ":\"\n";
-                                        jsontemp = jsontemp + tmp;
+                                        jsontemp = jsontemp + "\":=\"" + serializedModel.Name + "WebVisuInterface\".InternalModelSignals." + TPS.SignalName + ":\"\n";
                                     }
                                 }
                                 jsonstring = jsonstring.Replace("WRITE_TPS_HERE", jsontemp);
