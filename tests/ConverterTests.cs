@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using SWV_Converter.Components;
 using Xunit;
 
 namespace SWV_Converter.Tests
@@ -60,7 +61,7 @@ namespace SWV_Converter.Tests
         public void NoArgument_WritesTheEntryScript()
         {
             string dir = CopyExample();
-            Assert.Equal(0, Run(dir));
+            Assert.Equal(ErrorCode.NoError, Run(dir));
 
             Assert.Equal(File.ReadAllText(Path.Combine(Here, "CreateWebVisu.m")), Read(dir, "CreateWebVisu.m"));
         }
@@ -69,13 +70,13 @@ namespace SWV_Converter.Tests
         public void CreateScripts_WritesTheEightScripts_AndDeleteScriptsRemovesThem()
         {
             string dir = CopyExample();
-            Assert.Equal(0, Run(dir, "-createScripts"));
+            Assert.Equal(ErrorCode.NoError, Run(dir, "-createScripts"));
             foreach (string script in Scripts)
             {
                 Assert.StartsWith("function " + (script == "parseXML" ? "tree = " : "") + script + "(", Read(dir, script + ".m"));
             }
 
-            Assert.Equal(0, Run(dir, "-deleteScripts"));
+            Assert.Equal(ErrorCode.NoError, Run(dir, "-deleteScripts"));
             foreach (string script in Scripts)
             {
                 Assert.False(File.Exists(Path.Combine(dir, script + ".m")), script);
@@ -87,7 +88,7 @@ namespace SWV_Converter.Tests
         public void CreateJsonFiles_WritesTheParameterSignalModelAndScopeFiles()
         {
             string dir = CopyExample();
-            Assert.Equal(0, Run(dir, "-createJsonFiles"));
+            Assert.Equal(ErrorCode.NoError, Run(dir, "-createJsonFiles"));
 
             string parameters = Read(dir, "website/param/Plant_Parameter.json");
             Assert.StartsWith("<!-- AWP_In_Variable Name='\"PlantWebVisuInterface\".Params.Inner_Gain_Gain' -->\n" +
@@ -125,7 +126,7 @@ namespace SWV_Converter.Tests
             File.Delete(Path.Combine(dir, "WSP.xml"));
             File.Delete(Path.Combine(dir, "MWSP.xml"));
             File.WriteAllText(Path.Combine(dir, "Plant_Target_1500S_V2_0_grt_Output/Plant_ODK/STEP7/Plant_ODK.scl"), "FUNCTION_BLOCK \"Plant\"\nEND_FUNCTION_BLOCK\n");
-            Assert.Equal(0, Run(dir, "-createJsonFiles"));
+            Assert.Equal(ErrorCode.NoError, Run(dir, "-createJsonFiles"));
 
             Assert.Equal("\n{\n\"Parameters\":[]}", Read(dir, "website/param/Plant_Parameter.json"));
             Assert.Equal("dummy", Read(dir, "website/param/Plant_WorkspaceParameter.json"));
@@ -139,8 +140,8 @@ namespace SWV_Converter.Tests
             string dir = CopyExample();
             File.Delete(Path.Combine(dir, "MODEL.xml"));
 
-            // Unix keeps only the low byte of an exit code: 11001 arrives there as 249.
-            Assert.Equal(11001 & 0xFF, Run(dir, "-createJsonFiles") & 0xFF);
+            // Unix keeps only the low byte of an exit code, so only that byte is compared.
+            Assert.Equal(ErrorCode.canNotFindAllFiles & 0xFF, Run(dir, "-createJsonFiles") & 0xFF);
             Assert.False(Directory.Exists(Path.Combine(dir, "website")));
         }
 
@@ -148,7 +149,7 @@ namespace SWV_Converter.Tests
         public void ModifiedSvgGraphics_AddsClickHandlersAndSignalIds()
         {
             string dir = CopyExample();
-            Assert.Equal(0, Run(dir, "-modifiedSvgGraphics"));
+            Assert.Equal(ErrorCode.NoError, Run(dir, "-modifiedSvgGraphics"));
 
             string model = Read(dir, "website/svg/Plant.svg");
             Assert.DoesNotContain("<defs>", model);
@@ -175,7 +176,7 @@ namespace SWV_Converter.Tests
             File.Delete(Path.Combine(dir, "TPS.xml"));
             File.Copy(Path.Combine(dir, "svg/Plant_LoopCtrl.svg"), Path.Combine(dir, "svg/Plant_Loop Ctrl.svg"));
             File.WriteAllText(Path.Combine(dir, "svg/Plant.svg"), Read(dir, "svg/Plant.svg").Replace(">Empty</text>", "></text>"));
-            Assert.Equal(0, Run(dir, "-modifiedSvgGraphics"));
+            Assert.Equal(ErrorCode.NoError, Run(dir, "-modifiedSvgGraphics"));
 
             Assert.Contains("onmousedown=\"parent.WrapperOpenTrace('Plant_Scope');\"", Read(dir, "website/svg/Plant.svg"));
             Assert.True(File.Exists(Path.Combine(dir, "website/svg/Plant_LoopCtrl.svg")));
@@ -195,7 +196,7 @@ namespace SWV_Converter.Tests
         public void CreateWebsite_WritesThePageAndEveryFileItLoads()
         {
             string dir = CopyExample();
-            Assert.Equal(0, Run(dir, "-createWebsite"));
+            Assert.Equal(ErrorCode.NoError, Run(dir, "-createWebsite"));
 
             string home = Read(dir, "website/home.html");
             foreach (string file in WebFiles)
@@ -211,7 +212,7 @@ namespace SWV_Converter.Tests
             string dir = CopyExample();
             foreach (string mode in new[] { "-createJsonFiles", "-modifiedSvgGraphics", "-createWebsite" })
             {
-                Assert.Equal(0, Run(dir, mode));
+                Assert.Equal(ErrorCode.NoError, Run(dir, mode));
             }
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -254,7 +255,7 @@ namespace SWV_Converter.Tests
         public void CreateInterfaceDB_WritesTheDataBlockSource()
         {
             string dir = CopyExample();
-            Assert.Equal(0, Run(dir, "-createInterfaceDB"));
+            Assert.Equal(ErrorCode.NoError, Run(dir, "-createInterfaceDB"));
 
             string nl = Environment.NewLine;
             Assert.Equal("DATA_BLOCK \"PlantWebVisuInterface\"" + nl + "{ S7_Optimized_Access := 'TRUE' }" + nl + "VERSION : 2.0" + nl +
