@@ -1,4 +1,3 @@
-
 namespace SWV_Converter
 {
     public class Config
